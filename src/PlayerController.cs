@@ -382,6 +382,7 @@ public class PlayerController : MonoBehaviour
             finalScore.text = reason;
             mainUi.enabled = false;
             gameOver.enabled = true;
+            gameOverSound.Play();
             GameObject.FindGameObjectWithTag("Enemy").GetComponent<AiFsm>().Stop();
         }
     }
