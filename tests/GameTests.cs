@@ -95,6 +95,7 @@ public class GameTests
     [Fact]
     public void TheLevelPutsOnePickupOnEachEmptySpawnPointAndAwakenessDrains()
     {
+        Scenes.Load("main_menu");
         SceneManager.LoadScene("level2");
         Engine.Frame();
         Transform spawns = GameObject.Find("ItemSpawns").transform;
