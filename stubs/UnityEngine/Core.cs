@@ -72,8 +72,6 @@ namespace UnityEngine
             Engine.roots.Add(transform);
         }
 
-        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
         public T AddComponent<T>() where T : Component, new()
         {
             var c = new T { gameObject = this };
