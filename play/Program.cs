@@ -71,7 +71,8 @@ public static class Program
         for (int i = 0; i < Math.Round(seconds / Time.deltaTime); i++) Engine.Frame();
     }
 
-    static IEnumerable<T> All<T>() where T : class => Engine.Objects.Select(g => g.GetComponent<T>()).Where(c => c != null);
+    /// <summary>The first component of that type on each active object of the scene.</summary>
+    public static IEnumerable<T> All<T>() where T : class => Engine.Objects.Select(g => g.GetComponent<T>()).Where(c => c != null);
 
     /// <summary>The buttons a player can click: active, on no disabled canvas.</summary>
     static IEnumerable<Button> Buttons() => All<Button>().Where(b => b.gameObject.GetComponentInParent<Canvas>()?.enabled != false);

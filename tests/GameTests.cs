@@ -11,7 +11,7 @@ using Xunit;
 
 public class GameTests
 {
-    static T[] All<T>() where T : class => Engine.Objects.Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
+    static T[] All<T>() where T : class => Program.All<T>().ToArray();
     static GameObject Player => GameObject.Find("Player");
     static PlayerController Controller => All<PlayerController>()[0];
     static AiFsm Mom => All<AiFsm>()[0];
