@@ -25,8 +25,7 @@ public class ChaseState : State
             ai.agent.SetDestination(ai.lastKnownPosition);
         }
         
-        // Arrival check ignores pathPending, so a path still being computed can read as arrived.
-        if (ai.agent.remainingDistance < .1)
+        if (ai.agent.remainingDistance < .1 && !ai.agent.pathPending)
         {
             PlayerController controller = ai.player.GetComponentInParent<PlayerController>();
             if (controller.hidden && ai.knowsHiding)
