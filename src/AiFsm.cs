@@ -30,6 +30,17 @@ public class AiFsm : MonoBehaviour
     public bool knowsHiding;
     [HideInInspector]
     public Transform forceChase;
+    // Per-AI data of the shared WaitState and SearchState assets.
+    [HideInInspector]
+    public int waitTime;
+    [HideInInspector]
+    public SearchState.Actions current;
+    [HideInInspector]
+    public Quaternion targetRot;
+    [HideInInspector]
+    public float distanceFromLast;
+    [HideInInspector]
+    public float waitUntil;
 
     private bool stopped = false;
 

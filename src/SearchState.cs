@@ -24,19 +24,14 @@ public class SearchState : State
     private int compiledWeightWalk;
     private int compiledWeightGiveUp;
 
-    private Actions current;
-
     private Vector3 targetPos;
-    private Quaternion targetRot;
-    private float distanceFromLast;
-    private float waitUntil;
 
-    private enum Actions { none, wait, rotate, walk }
+    public enum Actions { none, wait, rotate, walk }
 
     private System.Random rnd;
 
     /// <summary>
-    /// Because the asset is shared, these fields hold the search of whichever AiFsm last ran setup.
+    /// Because the asset is shared, each AiFsm keeps its own search on itself.
     /// </summary>
     public override void StateSetup(AiFsm ai)
     {
@@ -48,11 +43,11 @@ public class SearchState : State
         compiledWeightRotate = weightRotate + compiledWeightWait;
         compiledWeightWalk = weightWalk + compiledWeightRotate;
         compiledWeightGiveUp = weightGiveUp + compiledWeightWalk;
-        current = Actions.walk;
+        ai.current = Actions.walk;
         // Next(1,4) yields 1..3, so the first probe lands 0.5, 1 or 1.5 units ahead of the last
         // seen heading.
-        distanceFromLast = rnd.Next(1,4) / 2f;
-        ai.agent.SetDestination(ai.lastKnownPosition + Quaternion.AngleAxis(ai.lastKnownRotation, Vector3.up) * Vector3.forward * distanceFromLast);
+        ai.distanceFromLast = rnd.Next(1,4) / 2f;
+        ai.agent.SetDestination(ai.lastKnownPosition + Quaternion.AngleAxis(ai.lastKnownRotation, Vector3.up) * Vector3.forward * ai.distanceFromLast);
     }
 
     public override State GetNextState(AiFsm ai)
@@ -61,19 +56,19 @@ public class SearchState : State
         {
             return chaseState;
         }
-        switch (current)
+        switch (ai.current)
         {
             case Actions.wait:
-                if (waitUntil <= ai.timeInState)
+                if (ai.waitUntil <= ai.timeInState)
                 {
-                    current = Actions.none;
+                    ai.current = Actions.none;
                 }
                 break;
             case Actions.rotate:
-                ai.transform.rotation = Quaternion.Slerp(ai.transform.rotation, targetRot, Time.deltaTime * rotationSpeed);
-                if (Quaternion.Angle(ai.transform.rotation, targetRot) < 1)
+                ai.transform.rotation = Quaternion.Slerp(ai.transform.rotation, ai.targetRot, Time.deltaTime * rotationSpeed);
+                if (Quaternion.Angle(ai.transform.rotation, ai.targetRot) < 1)
                 {
-                    current = Actions.none;
+                    ai.current = Actions.none;
                 }
                 break;
             case Actions.walk:
@@ -83,35 +78,35 @@ public class SearchState : State
                 {
                     if (!ai.agent.pathPending)
                     {
-                        current = Actions.none;
+                        ai.current = Actions.none;
                     }
                 }
                 break;
         }
         // Drawing give-up before searchForAtLeast has passed leaves current as none, so a new
         // action is drawn next frame.
-        if (current == Actions.none)
+        if (ai.current == Actions.none)
         {
             int num = rnd.Next(0, compiledWeightGiveUp);
             if (num < compiledWeightWait)
             {
-                current = Actions.wait;
+                ai.current = Actions.wait;
                 // Next(1,2) always returns 1, so each wait lasts one second.
-                waitUntil = ai.timeInState + rnd.Next(1,2);
+                ai.waitUntil = ai.timeInState + rnd.Next(1,2);
             }
             else if (num < compiledWeightRotate)
             {
-                current = Actions.rotate;
+                ai.current = Actions.rotate;
                 // Turns by a random angle from -90 to 89 degrees relative to the current facing.
-                targetRot = ai.transform.rotation * Quaternion.AngleAxis(rnd.Next(0, 180) - 90, Vector3.up);
+                ai.targetRot = ai.transform.rotation * Quaternion.AngleAxis(rnd.Next(0, 180) - 90, Vector3.up);
             }
             else if (num < compiledWeightWalk)
             {
-                current = Actions.walk;
+                ai.current = Actions.walk;
                 // Each extra walk pushes the probe 0.25 to 1.75 units further along the same
                 // heading.
-                distanceFromLast += rnd.Next(1, 8) / 4f;
-                ai.agent.SetDestination(ai.lastKnownPosition + Quaternion.AngleAxis(ai.lastKnownRotation, Vector3.up) * Vector3.forward * distanceFromLast);
+                ai.distanceFromLast += rnd.Next(1, 8) / 4f;
+                ai.agent.SetDestination(ai.lastKnownPosition + Quaternion.AngleAxis(ai.lastKnownRotation, Vector3.up) * Vector3.forward * ai.distanceFromLast);
             }
             else if (ai.timeInState > searchForAtLeast)
             {

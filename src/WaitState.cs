@@ -11,11 +11,10 @@ public class WaitState : State
     public State chaseState;
     public int minWait;
     public int maxWait;
-    private int waitTime;
     public override void StateSetup(AiFsm ai)
     {
         // maxWait is exclusive, so the wait is minWait..maxWait-1 seconds.
-        waitTime = new System.Random().Next(minWait, maxWait);
+        ai.waitTime = new System.Random().Next(minWait, maxWait);
     }
 
     public override State GetNextState(AiFsm ai)
@@ -24,7 +23,7 @@ public class WaitState : State
         {
             return chaseState;
         }
-        if (ai.timeInState > waitTime)
+        if (ai.timeInState > ai.waitTime)
         {
             return patrolState;
         }

@@ -301,6 +301,34 @@ public class GameTests
     }
 
     [Fact]
+    public void TwoMomsSharingTheSearchStateEachWalkTheirOwnSearchFurther()
+    {
+        Scenes.Load("level2");
+        Go(Player.transform, -30, -30);
+        AiFsm a = Mom;
+        AiFsm b = UnityEngine.Object.Instantiate(a.gameObject, null).GetComponent<AiFsm>();
+        SearchState search = (SearchState)((ChaseState)a.chaseState).searchState;
+        search.weightWait = search.weightRotate = search.weightGiveUp = 0;
+        a.forceChase = GameObject.Find("Waypoints").transform.GetChild(3);
+        var probes = new System.Collections.Generic.List<float>();
+        int beforeB = 0;
+        for (int i = 0; i < 2000; i++)
+        {
+            if (i == 1000)
+            {
+                beforeB = probes.Count;
+                b.forceChase = GameObject.Find("Waypoints").transform.GetChild(1);
+            }
+            Engine.Frame();
+            float probe = (a.agent.destination - a.lastKnownPosition).magnitude;
+            if (a.state is SearchState && (probes.Count == 0 || probe != probes[^1])) probes.Add(probe);
+        }
+        Assert.IsType<SearchState>(b.state);
+        Assert.True(probes.Count > beforeB);
+        Assert.Equal(probes.OrderBy(p => p), probes);
+    }
+
+    [Fact]
     public void MomSeesOnlyInsideHerFovAndRangeWithNothingBetween()
     {
         Scenes.Load("level2");
