@@ -391,6 +391,7 @@ public class PlayerController : MonoBehaviour
     {
         points += amount;
         scoreText.text = "Score: " + points;
+        UpdatePickupText();
     }
 
     private void Consume(InventoryItem pickup)
