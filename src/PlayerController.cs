@@ -363,7 +363,7 @@ public class PlayerController : MonoBehaviour
     {
         while (!lost && awakeness > 0)
         {
-            awakenessImg.fillAmount = (float)awakeness / 100f;
+            awakenessImg.fillAmount = awakeness / 100f;
             yield return new WaitForSeconds(1 / awakenessLossPerSecond);
             awakeness--;
         }
@@ -402,7 +402,7 @@ public class PlayerController : MonoBehaviour
             awakeness += pickup.type.awakenessValue;
             // Awakeness is capped at 100, matching the bar's 0..1 fill.
             awakeness = Mathf.Min(awakeness, 100);
-            awakenessImg.fillAmount = (float)awakeness / 100f;
+            awakenessImg.fillAmount = awakeness / 100f;
             if (pickup.amount > 0)
             {
                 pickup.UpdateText();
