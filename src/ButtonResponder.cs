@@ -16,7 +16,7 @@ public class ButtonResponder : MonoBehaviour
         if (character == null || character.Equals(string.Empty))
         {
             string[] chars = { "cynorel", "prinomex", "zenlebex" };
-            int randomChoice = new System.Random().Next(3);
+            int randomChoice = new System.Random().Next(chars.Length);
             PlayerPrefs.SetString("character", chars[randomChoice]);
         }
     }
