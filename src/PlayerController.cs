@@ -106,11 +106,11 @@ public class PlayerController : MonoBehaviour
     {
         if (!lost)
         {
-            float xinput = Input.GetAxis("Vertical");
-            float yinput = Input.GetAxis("Horizontal");
+            float vertical = Input.GetAxis("Vertical");
+            float horizontal = Input.GetAxis("Horizontal");
             // Input is rotated 45 degrees to match the isometric view: pressing only Vertical
             // moves along +x and +z together.
-            Vector3 input = new Vector3(xinput + yinput, 0, xinput - yinput);
+            Vector3 input = new Vector3(vertical + horizontal, 0, vertical - horizontal);
             // Clamping keeps diagonal input from moving faster than full single-axis input.
             if (input.magnitude > 1) input = input.normalized;
 
